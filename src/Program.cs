@@ -1,0 +1,19 @@
+using System;
+using System.Windows.Forms;
+
+namespace PDFRapport
+{
+    static class Program
+    {
+        /// <summary>
+        /// Hoofdvenster van de toepassing.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            // Visual styles must be enabled before any window is created.
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+        }
+    }
+}

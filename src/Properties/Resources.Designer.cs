@@ -1,0 +1,50 @@
+namespace PDFRapport.Properties {
+    /// <summary>
+    ///   Een sterk getypte bron die wordt gebruikt om resourcestrings enz. op te zoeken.
+    /// </summary>
+    // Deze klasse is automatisch gegenereerd door een hulpprogramma zoals ResGen of Visual Studio.
+    // Als u een lid wilt toevoegen of verwijderen, bewerkt u het .ResX-bestand en e-mailt u dit bestand naar het ontwikkelarchief wanneer het
+    // wordt uitgevoerd met opdracht /str, of u kunt opnieuw ResGen
+    // uitvoeren met de /str-opdracht, of opnieuw het VS-project bouwen.
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal class Resources {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal Resources() {
+        }
+        
+        /// <summary>
+        ///   Retourneert de in de cache opgeslagen ResourceManager-instantie die wordt gebruikt door deze klasse.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("PDFRapport.Properties.Resources", typeof(Resources).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        /// <summary>
+        ///   Overschrijft de CurrentUICulture-eigenschap van de huidige thread voor alle
+        ///   resourceopzoekingen die gebruik maken van deze sterk getypte resourceklasse.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+    }
+}
