@@ -14,6 +14,12 @@ namespace PDFRapport
             // Visual styles must be enabled before any window is created.
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+
+            clRapport Rapport = new clRapport();
+            if (Rapport.TestPDFReport())
+            {
+                MessageBox.Show(string.Join(Environment.NewLine, Rapport.pubListMededelingen));
+            }
         }
     }
 }
