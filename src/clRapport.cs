@@ -173,13 +173,19 @@ namespace PDFRapport
                 writer = PdfWriter.GetInstance(docPDF, strFileStream);
                 docPDF.Open();
             }
-            catch
+            catch (Exception ex)
             {
                 if (docPDF.IsOpen())
                 {
                     docPDF.Close();
                 }
-
+                string MededelingTekst = "The PDF could not be created, procedure interrupted: " + ex.Message;
+                if (pubLanguageCode == "NL")
+                {
+                    MededelingTekst = "De PDF kon niet worden aangemaakt, procedure afgebroken: " + ex.Message;
+                }
+                MessageBox.Show(MededelingTekst);
+                return false;
             }
 
             iTextSharp.text.FontFactory.RegisterDirectories();

@@ -82,11 +82,14 @@ namespace PDFRapport.Tests
         }
 
         [Fact]
-        public void CreatePDFReport_WithoutFileLocation_StopsAfterMessage()
+        public void CreatePDFReport_WithoutUsableFileLocation_StopsAfterMessage()
         {
             clRapport rapport = new clRapport();
             using (Timer timer = CloseOpenForms())
             {
+                Assert.False(rapport.CreatePDFReport());
+                // A folder can't be opened as the PDF file.
+                rapport.pubFileLocation = folder;
                 Assert.False(rapport.CreatePDFReport());
             }
             Assert.Empty(Directory.GetFileSystemEntries(folder));
