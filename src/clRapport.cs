@@ -284,10 +284,10 @@ namespace PDFRapport
                         {
                             // The printed text comes from ToString. Totals parse this same text,
                             // so columns with Totaliseren need numbers readable in the current
-                            // culture.
+                            // culture. A null value gives empty text and adds nothing.
                             string Waardestring = pubdtGegevens[SetNummer].Rows[r][pubdtKolommen.Rows[j]["VeldNaam"].ToString()].ToString();
                             // Als zo gedefinieerd, vul het totaalveld
-                            if (Convert.ToBoolean(pubdtKolommen.Rows[j]["Totaliseren"]))
+                            if (Convert.ToBoolean(pubdtKolommen.Rows[j]["Totaliseren"]) && Waardestring.Length > 0)
                             {
                                 TotalenVeld[j] += Convert.ToDouble(Waardestring);
                             }

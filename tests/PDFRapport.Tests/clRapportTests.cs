@@ -58,6 +58,7 @@ namespace PDFRapport.Tests
                 dt.Columns.Add("omschrijving", typeof(string));
                 dt.Columns.Add("bedrag", typeof(double));
                 foreach (double bedrag in bedragen) dt.Rows.Add("Post", bedrag);
+                dt.Rows.Add("Leeg", DBNull.Value);
                 rapport.pubdtGegevens.Add(dt);
             }
             rapport.pubdtTotaal.Columns.Add("totaal", typeof(string));
