@@ -379,7 +379,7 @@ namespace PDFRapport
         /// <summary>
         /// Prints through Acrobat Reader's /t option, one Reader run per copy. With an empty
         /// printerName, the dialog sets both the printer and the copy count. Returns the printer
-        /// used, or "" when the dialog is cancelled.
+        /// used, or "" when the dialog is cancelled or Reader can't be run.
         /// </summary>
         public string printPDF(string fullFileName, string printerName, int AantalAfdrukken)
         {
@@ -425,9 +425,18 @@ namespace PDFRapport
                     // copy never blocks the next for longer.
                     printProcess.WaitForExit(5000);
                     if (!printProcess.HasExited) { printProcess.Kill(); }
+                    printProcess.Dispose();
                 }
-                catch
-                { }
+                catch (Exception ex)
+                {
+                    string MededelingTekst = "Printing failed: " + ex.Message;
+                    if (pubLanguageCode == "NL")
+                    {
+                        MededelingTekst = "Printen is mislukt: " + ex.Message;
+                    }
+                    MessageBox.Show(MededelingTekst);
+                    return "";
+                }
 
             }
             return (printerName);
