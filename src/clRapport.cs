@@ -267,7 +267,7 @@ namespace PDFRapport
 
                         if (pubdtKolommen.Rows[k]["Alignment"].ToString() == "R")
                         {
-                            cell.HorizontalAlignment = 2; // right aligned
+                            cell.HorizontalAlignment = Element.ALIGN_RIGHT;
                         }
                         tblData.AddCell(cell);
                     }
@@ -295,7 +295,7 @@ namespace PDFRapport
                             PdfPCell cell = new PdfPCell(new Phrase(Waardestring, pubFontBody));
                             if (pubdtKolommen.Rows[j]["Alignment"].ToString() == "R")
                             {
-                                cell.HorizontalAlignment = 2; // right aligned
+                                cell.HorizontalAlignment = Element.ALIGN_RIGHT;
                             }
 
                             tblData.AddCell(cell);
@@ -310,11 +310,10 @@ namespace PDFRapport
                         // Columns without Totaliseren show their TotaalTekst. Totalled columns
                         // show the sum formatted "n2", so 1234.5 becomes "1,234.50" under en-US.
                         PdfPCell cell = new PdfPCell(new Phrase(pubdtKolommen.Rows[k]["TotaalTekst"].ToString(), pubFontBody));
-                        // 0 means left aligned, and 2 means right aligned.
-                        cell.HorizontalAlignment = 0;
+                        cell.HorizontalAlignment = Element.ALIGN_LEFT;
                         if (pubdtKolommen.Rows[k]["Alignment"].ToString() == "R")
                         {
-                            cell.HorizontalAlignment = 2; // right aligned
+                            cell.HorizontalAlignment = Element.ALIGN_RIGHT;
                         }
                        
                         if (Convert.ToBoolean(pubdtKolommen.Rows[k]["Totaliseren"]))
@@ -358,7 +357,7 @@ namespace PDFRapport
                 tblData.SetWidths(tblWidths);
                 tblData.AddCell(celltotaal);
                 PdfPCell cell = new PdfPCell(new Phrase(pubdtTotaal.Rows[0][0].ToString(), pubfontHeading));
-                cell.HorizontalAlignment = 2;
+                cell.HorizontalAlignment = Element.ALIGN_RIGHT;
                 tblData.AddCell(cell);
 
 
