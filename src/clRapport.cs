@@ -318,7 +318,7 @@ namespace PDFRapport
                        
                         if (Convert.ToBoolean(pubdtKolommen.Rows[k]["Totaliseren"]))
                         {
-                            cell.Phrase = new Phrase((TotalenVeld[k]).ToString("n2"), pubFontBody);
+                            cell.Phrase = new Phrase(TotalenVeld[k].ToString("n2"), pubFontBody);
                         }
                        
                         tblData.AddCell(cell);
@@ -413,9 +413,8 @@ namespace PDFRapport
                     
                     // The default value of Reader's App Paths key holds the full path to
                     // AcroRd32.exe.
-                    object o = 
-                        Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software").OpenSubKey("Microsoft").OpenSubKey("Windows").OpenSubKey("CurrentVersion").OpenSubKey("App Paths").OpenSubKey("AcroRd32.exe").GetValue("");
-                    printProcessInfo.FileName = o.ToString();
+                    printProcessInfo.FileName =
+                        Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software").OpenSubKey("Microsoft").OpenSubKey("Windows").OpenSubKey("CurrentVersion").OpenSubKey("App Paths").OpenSubKey("AcroRd32.exe").GetValue("").ToString();
                     printProcessInfo.CreateNoWindow = false;
                     printProcessInfo.UseShellExecute = true;
                     printProcessInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
@@ -438,7 +437,7 @@ namespace PDFRapport
                 }
 
             }
-            return (printerName);
+            return printerName;
         }
 
 
