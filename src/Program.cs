@@ -6,7 +6,7 @@ namespace PDFRapport
     static class Program
     {
         /// <summary>
-        /// Hoofdvenster van de toepassing.
+        /// Het startpunt van de toepassing.
         /// </summary>
         [STAThread]
         static void Main()

@@ -3,9 +3,8 @@ namespace PDFRapport.Properties {
     ///   Een sterk getypte bron die wordt gebruikt om resourcestrings enz. op te zoeken.
     /// </summary>
     // Deze klasse is automatisch gegenereerd door een hulpprogramma zoals ResGen of Visual Studio.
-    // Als u een lid wilt toevoegen of verwijderen, bewerkt u het .ResX-bestand en e-mailt u dit bestand naar het ontwikkelarchief wanneer het
-    // wordt uitgevoerd met opdracht /str, of u kunt opnieuw ResGen
-    // uitvoeren met de /str-opdracht, of opnieuw het VS-project bouwen.
+    // Als u een lid wilt toevoegen of verwijderen, bewerkt u het .ResX-bestand en voert u ResGen
+    // opnieuw uit met de optie /str, of bouwt u het VS-project opnieuw.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
